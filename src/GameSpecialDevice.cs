@@ -68,6 +68,7 @@ public class GameSpecialDevice : MonoBehaviour
 		worktime		= Helmets.GetActiveHelmet ().attributes.battery + Weapons.GetActiveWeapon().ir_bonus;
 		proctime		= Helmets.GetActiveHelmet ().attributes.frequencyTech;
 		workedtime = 0f;
+		vision_finish = false;
 		counterMesh.text = Mathf.Ceil (worktime - workedtime).ToString();
 		if (worktime == 0)
 		{
@@ -189,8 +190,8 @@ public class GameSpecialDevice : MonoBehaviour
 
 			UpdateCounter();
 
-			// Gives a warning sound once when under 5 s remain. The flag is never cleared here, so
-			// it plays once per Reset().
+			// Gives a warning sound once when under 5 s remain. Reset() clears the flag, so it
+			// plays once per Reset().
 			if (!vision_finish && worktime - workedtime < 5) {
 				Sounds.game.PlaySoundLoop ("vision_finish", 1f);
 				vision_finish = true;

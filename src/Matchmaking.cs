@@ -9,7 +9,7 @@ using DankoKozar.Unity.Utils;
 /// <summary>
 /// Loading-scene driver. Each bundle download finishes in a callback that starts the next step, so
 /// the order below is a chain of events rather than sequential code: camo, weapons, default camo,
-/// hands, case, enemy, game sounds, weapon sounds, level, then matchmaking.
+/// hands, case, enemy, game sounds, weapon sounds, environment, level, then matchmaking.
 /// </summary>
 public class Matchmaking : MonoBehaviour
 {
@@ -526,13 +526,13 @@ public class Matchmaking : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The weapon-sound step goes directly to the level bundle; the environment bundle step is not
-	/// reached from this chain.
+	/// The weapon-sound step hands on to the environment bundle, whose handler goes on to the level
+	/// bundle.
 	/// </summary>
 	private void OnDownloadedWeaponSound(List<AudioClip> audioClips)
 	{
 		Sounds.weapon.sounds = audioClips;
-		DownloadLevelBundle();
+		DownloadEnvironment();
 	}
 	
 	private void OnDownloadedGameSound(List<AudioClip> audioClips)
@@ -590,9 +590,8 @@ public class Matchmaking : MonoBehaviour
 	private void OnWeaponsDownloaded(List<GameObject> gameobjects)
 	{
 		weapon.bundleOptions.gameModel = gameobjects;
-		// SetupTexture runs before the loop below, so the camo is applied first and noCamoTexture
-		// ends up holding the texture of the last renderer visited, which already has the camo.
-		SetupTexture();
+		// noCamoTexture is read in the loop below before SetupTexture applies the camo, so it
+		// holds the texture of the last renderer visited without the camo.
 		foreach(GameObject g in weapon.bundleOptions.gameModel) 
 		{
 			SniperArena.ResetShader(g);
@@ -617,6 +616,7 @@ public class Matchmaking : MonoBehaviour
 			}
 
 		}
+		SetupTexture();
 
 		// The default camo download is subscribed to DownloadHands, so the chain continues to
 		// hands from here rather than back to weapons; DownloadDefaultCamo also unsubscribes

@@ -192,10 +192,9 @@ public class Menu3DElementInputRotate : MonoBehaviour
 		}
         if (allowScale && SniperArena.inputType == SniperArena.InputType.mouse)
         {
-            // The scroll check adds the raw wheel value, but the scale grows by twice that value.
-            // A scale of 2.9 with a wheel value of 0.1 becomes 3.1, which is slightly above 3.
+            // The scale grows by the wheel value the check tested, so it stays within 1 to 3.
             if ((deltaScale + Input.GetAxis("Mouse ScrollWheel")) >= 1f && (deltaScale + Input.GetAxis("Mouse ScrollWheel")) <= 3f)
-                deltaScale += Input.GetAxis("Mouse ScrollWheel") * 2;
+                deltaScale += Input.GetAxis("Mouse ScrollWheel");
         }
 		if( Time.time - lastTouchTime >= resetTime)
 		{

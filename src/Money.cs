@@ -1,0 +1,4 @@
+public class Money
+{
+	public enum MoneyTypes { Dollars, Crystals, Boosters }
+}
