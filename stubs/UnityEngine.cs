@@ -35,7 +35,6 @@ namespace UnityEngine
 			copy.name = original.name + "(Clone)";
 			return copy;
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static void Destroy(Object obj) { if (obj != null) Host.pendingDestroy.Add(obj); }
 		public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
@@ -61,7 +60,6 @@ namespace UnityEngine
 		public Transform transform;
 		bool active = true;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -194,7 +192,6 @@ namespace UnityEngine
 		public void SetTexture(string prop, Texture tex) { props[prop] = tex; }
 		public Texture GetTexture(string prop) { object v; return props.TryGetValue(prop, out v) ? v as Texture : null; }
 		public void SetFloat(string prop, float value) { props[prop] = value; }
-		public float GetFloat(string prop) { object v; return props.TryGetValue(prop, out v) ? (float)v : 0f; }
 	}
 
 	/// <summary>Shader.Find always finds: this engine holds every shader by its name.</summary>
@@ -245,8 +242,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool quiet = true;
-		public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
+		/// <summary>Messages are dropped; errors go to the standard error.</summary>
+		public static void Log(object message) { }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 
@@ -275,7 +272,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return Host.touches[index]; }
 	}
 
-	public static class Screen { public static int width = 1024, height = 768; }
+	public static class Screen { public static int width = 1024; }
 
 	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 

@@ -103,9 +103,7 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } }
 		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
 	}
 
@@ -133,7 +131,5 @@ namespace UnityEngine
 		public override string ToString() { return hex ?? "00000000000000000000000000000000"; }
 		public override bool Equals(object obj) { return obj is Hash128 h && h.ToString() == ToString(); }
 		public override int GetHashCode() { return ToString().GetHashCode(); }
-		public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-		public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
 	}
 }
