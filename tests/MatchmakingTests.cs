@@ -29,6 +29,8 @@ public class MatchmakingTests
 		Weapon w = Weapons.GetActiveWeapon();
 		Assert.Equal(new[] { "m4_body", "m4_scope" }, w.bundleOptions.gameModel.Select(g => g.name));
 		Assert.All(w.bundleOptions.gameModel, g => Assert.False(g == null));
+		// Objects of an earlier run are destroyed, and a destroyed object equals null.
+		Assert.True(Hands.hands.model != null && w.bundleOptions.caseModel != null && EnemyCharacter.enemy.lyingPrefab != null);
 		Assert.Equal("military", Hands.hands.model.name);
 		Assert.Equal("case", w.bundleOptions.caseModel.name);
 		Assert.Equal("Enemy_Lying", EnemyCharacter.enemy.lyingPrefab.name);
@@ -59,6 +61,7 @@ public class MatchmakingTests
 		Scenes.server.rooms.Add(new Room { map = "Map05", mode = 1, maxUsers = 1, userCount = 1 });
 		Assert.True(Play());
 		Assert.Equal("Game5", Host.activeScene);
+		Assert.True(GameEnvironment.environmentGame5.mapPrefab != null);
 		Assert.Equal("map_05", GameEnvironment.environmentGame5.mapPrefab.name);
 		Room created = Scenes.server.rooms.Last();
 		Assert.Equal(3, Scenes.server.rooms.Count);
