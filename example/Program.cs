@@ -257,10 +257,12 @@ public static class Program
 	{
 		Scenes.PreviewScene s = Scenes.Preview(input);
 		Transform element = s.rotate.element;
-		if (!scroll) s.button.Press(0);
+		bool wheel = scroll && input == SniperArena.InputType.mouse;
+		if (!wheel) s.button.Press(0);
 		for (int i = 0; i < frames; i++)
 		{
-			if (scroll) Host.axes["Mouse ScrollWheel"] = 0.1f;
+			if (wheel) Host.axes["Mouse ScrollWheel"] = 0.1f;
+			else if (scroll) Host.touches = new List<Touch> { new Touch { fingerId = 0, position = new Vector2(500, 400) }, new Touch { fingerId = 1, position = new Vector2(600 + i * 10, 400) } };
 			else if (input == SniperArena.InputType.mouse) { Host.axes["Mouse X"] = dx; Host.axes["Mouse Y"] = dy; }
 			else Host.touches = new List<Touch> { new Touch { fingerId = 0, deltaPosition = new Vector2(dx, dy), deltaTime = dt, position = new Vector2(700, 400) } };
 			Host.Frame(dt);
