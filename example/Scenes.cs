@@ -28,6 +28,7 @@ public static class Scenes
 			files = new FileServer(Environment.GetEnvironmentVariable("BUNDLES") ?? Path.Combine(AppContext.BaseDirectory, "bundles"));
 		lock (files.requested) files.requested.Clear();
 		SniperArena.FILESERVERADRESS = files.Address;
+		SniperArena.inputType = SniperArena.InputType.mouse;
 		server = new GameServer(ServerHost, ServerPort);
 		FB.shared.Clear();
 		Localization.words.Clear();

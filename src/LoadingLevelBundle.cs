@@ -54,9 +54,11 @@ public class LoadingLevelBundle : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         }
         yield return this.download;
+        // A failed download keeps the bundle loaded before and reports no completion.
         if (this.download.error != null)
         {
             Debug.LogError(this.download.error + this.download.url);
+            yield break;
         }
         LoadingLevelBundle.levelAssetBundle = this.download.assetBundle;
         Debug.Log("+++++ LEVEL IS LOADED +++++");

@@ -42,6 +42,7 @@ public class LocalizationBundle : LoadingBundle
                         {
                             this.textMesh.text = this.download.error;
                         }
+                        this.loading = false;
                         if (this.OnDownloadError != null)
                         {
                             this.OnDownloadError();
@@ -62,17 +63,27 @@ public class LocalizationBundle : LoadingBundle
                         AssetBundle assetBundle = this.download.assetBundle;
                         string url = this.download.url;
                         this.ClearDownload();
-                        TextAsset textXML;
-                        // If the load or the cast throws, the coroutine ends here and
-                        // OnDownloadedText is not called.
+                        TextAsset textXML = null;
+                        // If the bundle is missing, the load or the cast throws, or the text asset
+                        // is missing, the error handler runs and OnDownloadedText is not called.
                         try
                         {
                             // The bundle must contain a text asset with exactly this name.
                             textXML = (TextAsset)assetBundle.LoadAsset("localizations");
+                            // Freed as in LoadingBundle, so the next download can load it again.
+                            assetBundle.Unload(false);
                         }
                         catch
                         {
+                        }
+                        if (textXML == null)
+                        {
                             Debug.LogError("Map not found: " + url);
+                            this.loading = false;
+                            if (this.OnDownloadError != null)
+                            {
+                                this.OnDownloadError();
+                            }
                             yield break;
                         }
                         if (this.OnDownloadedText != null)

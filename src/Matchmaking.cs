@@ -413,9 +413,12 @@ public class Matchmaking : MonoBehaviour
 				environmentLoading.version = ManifestDownloader.Instance.GetHash("environment/map_05");
 				environmentLoading.Download();
 				break;
-			// Map04 has no environment or level bundle here; it goes straight to matchmaking, and
-			// its case in OnEnvironmentDownloaded does nothing.
+			// Map04 and Map06 to Map08 have no environment or level bundle here; they go straight to
+			// matchmaking, and Map04's case in OnEnvironmentDownloaded does nothing.
 			case SniperArena.GameNames.Map04:
+			case SniperArena.GameNames.Map06:
+			case SniperArena.GameNames.Map07:
+			case SniperArena.GameNames.Map08:
 				FindGame(SniperArena.gametoload);
 				break;
 				
@@ -503,6 +506,9 @@ public class Matchmaking : MonoBehaviour
 				break;
 			
 			case SniperArena.GameNames.Map04:
+			case SniperArena.GameNames.Map06:
+			case SniperArena.GameNames.Map07:
+			case SniperArena.GameNames.Map08:
 				FindGame(SniperArena.gametoload);
 				break;
 			

@@ -54,6 +54,8 @@ public class Menu3DElementInputRotate : MonoBehaviour
 	void OnUp(tk2dUIItem item)
 	{
 		fingerId = -1;
+		// The pinch ends with the touch, so the next one sets its own baseline.
+		oldScaleTouchDistance = 0;
 	}
 
 	public void ResetDeltaInput()
@@ -109,6 +111,7 @@ public class Menu3DElementInputRotate : MonoBehaviour
             {
                 if (Input.touchCount == 1)
                 {
+                    oldScaleTouchDistance = 0;
                     foreach (Touch t in Input.touches)
                     {
                         if (t.fingerId == fingerId)
@@ -129,29 +132,29 @@ public class Menu3DElementInputRotate : MonoBehaviour
 							// lower resolution targets.
 							sensitivity.x = 1 + (1 - (guicamera.TargetResolution.x * 100 / 2048 / 100));
 							sensitivity.y = 1 + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100));
-                            deltaInput.x -= (ld.x + (1 - (guicamera.TargetResolution.x * 100 / 2048 / 100))) * (sensitivity.x / 8f);
+                            deltaInput.x -= ld.x * (sensitivity.x / 8f);
 
 							if(!forZAxis){ 
 								if(Mathf.Abs (toRotation.y) >= 0.71f && Mathf.Abs (toRotation.y) <= 1f){
-									deltaInput.y -= (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+									deltaInput.y -= ld.y * (sensitivity.y / 16f);
 								}else{
-									deltaInput.y += (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+									deltaInput.y += ld.y * (sensitivity.y / 16f);
 								}
 							}else{
 								if(forHelmet){
-									deltaInput.y += (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+									deltaInput.y += ld.y * (sensitivity.y / 16f);
 								}else{ 
 									if( t.position.x <= Screen.width/2f ){
 										if(Mathf.Abs (toRotation.y) >= 0.71f && Mathf.Abs (toRotation.y) <= 1f){
-											deltaInput.y += (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+											deltaInput.y += ld.y * (sensitivity.y / 16f);
 										}else{
-											deltaInput.y -= (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+											deltaInput.y -= ld.y * (sensitivity.y / 16f);
 										}
 									}else{
 										if(Mathf.Abs (toRotation.y) >= 0.71f && Mathf.Abs (toRotation.y) <= 1f){
-											deltaInput.y -= (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+											deltaInput.y -= ld.y * (sensitivity.y / 16f);
 										}else{
-											deltaInput.y += (ld.y + (1 - (guicamera.TargetResolution.y * 100 / 1536 / 100))) * (sensitivity.y / 16f);
+											deltaInput.y += ld.y * (sensitivity.y / 16f);
 										}
 									}
 								}

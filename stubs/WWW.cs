@@ -2,7 +2,7 @@
 // request finishes by the next frame. An asset bundle is a zip: each entry one asset named by its
 // file name; .txt/.xml a TextAsset, .png a Texture2D, .wav an AudioClip, .unity a scene, anything
 // else a GameObject whose lines read "path|tag|MeshRenderer or SkinnedMeshRenderer|shader|texture"
-// ("." the object itself, "a/b" a child).
+// ("." the object itself, "a/b" a child). A bundle from a url whose bundle is still loaded is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,8 +50,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (bundle == null && isDone && m_error == null) bundle = new AssetBundle(task.Result);
-				return bundle;
+				if (bundle != null || !isDone || m_error != null) return bundle;
+				// As in the engine, a bundle can't be loaded again while it is still loaded.
+				if (AssetBundle.loaded.Any(b => b.name == url)) { Debug.LogError("The AssetBundle " + url + " can't be loaded because it is already loaded"); return null; }
+				return bundle = new AssetBundle(task.Result) { name = url };
 			}
 		}
 		public void Dispose() { }

@@ -43,6 +43,11 @@ public class DownloadTests
 		Assert.Equal("", Localization.GetTranslationForWord(Localization.GetWord("NO_SUCH_KEY")));
 		Assert.NotEqual(default(Hash128), ManifestDownloader.Instance.GetHash("localizations/localizations"));
 		Assert.Equal(default(Hash128), ManifestDownloader.Instance.GetHash("nothing/here"));
+		// The texts can be downloaded again.
+		Localization.words.Clear();
+		LocalizationDownloader.Instance.Download();
+		Wait(LocalizationDownloader.Instance.IsLoading);
+		Assert.Equal("Get", Localization.GetTranslationForWord(Localization.GetWord("GET_BTN")));
 	}
 
 	[Fact]
@@ -95,6 +100,12 @@ public class DownloadTests
 		Assert.True(Host.RunUntil(() => completed == 1, 10f));
 		Assert.True(Application.CanStreamedLevelBeLoaded("Game5"));
 		Assert.False(Application.CanStreamedLevelBeLoaded("Game"));
+		// A failed download reports no completion and keeps the bundle loaded before.
+		l.formData = "dir=environment&name=level_09";
+		l.DownloadLevel();
+		Host.RunUntil(() => false, 1f);
+		Assert.Equal(1, completed);
+		Assert.Equal(new[] { "Game5" }, LoadingLevelBundle.levelAssetBundle.GetAllScenePaths());
 	}
 
 	[Theory]

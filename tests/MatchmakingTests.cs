@@ -89,12 +89,14 @@ public class MatchmakingTests
 		Assert.Equal(new[] { 1, 1 }, Scenes.server.rooms.Select(r => r.userCount));
 	}
 
-	[Fact]
-	public void Map04SkipsTheEnvironmentAndLevelBundles()
+	[Theory]
+	[InlineData(SniperArena.GameNames.Map04, "Game4")]
+	[InlineData(SniperArena.GameNames.Map06, "Game6")]
+	public void MapsWithNoBundlesSkipTheEnvironmentAndLevelBundles(SniperArena.GameNames map, string scene)
 	{
-		Scenes.Loading(SniperArena.GameNames.Map04, 0, false);
+		Scenes.Loading(map, 0, false);
 		Assert.True(Play());
-		Assert.Equal("Game4", Host.activeScene);
+		Assert.Equal(scene, Host.activeScene);
 		Assert.DoesNotContain(Fetched(), f => f.StartsWith("environment/"));
 		Assert.Contains("sounds/weapon_sounds", Fetched());
 	}

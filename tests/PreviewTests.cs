@@ -30,6 +30,13 @@ public class PreviewTests
 	}
 
 	[Fact]
+	public void AFingerHeldStillTurnsNothing()
+	{
+		Vector3 e = Drag(Scenes.Preview(SniperArena.InputType.touch), 0f, 0f, 30, SniperArena.InputType.touch);
+		Assert.Equal(new Vector3(0f, 0f, 0f).ToString(), e.ToString());
+	}
+
+	[Fact]
 	public void TheTiltStaysWithinLimitY()
 	{
 		Scenes.PreviewScene s = Scenes.Preview(SniperArena.InputType.mouse);
