@@ -163,11 +163,11 @@ public class GameSpecialDevice : MonoBehaviour
 		if (worktime == 0f)
 			specialButton.gameObject.SetActive (false);
 
-		// GetKey fires every frame while Space is held. The state checks in On and Off ignore
-		// repeats until the switch has finished.
+		// GetKeyDown fires once per press of Space, so a held key does not switch again when the
+		// switch has finished.
 		if (SniperArena.inputType == SniperArena.InputType.mouse &&
 			tk2dUIManager.Instance.InputEnabled &&
-			Input.GetKey(KeyCode.Space))
+			Input.GetKeyDown(KeyCode.Space))
 			OnSpecialButtonDown();
 		
 		if( state == States.on ) {

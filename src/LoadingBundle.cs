@@ -211,6 +211,7 @@ public class LoadingBundle : MonoBehaviour
                         {
                             this.textMesh.text = this.download.error;
                         }
+                        this.loading = false;
                         if (this.OnDownloadError != null)
                         {
                             this.OnDownloadError();

@@ -265,7 +265,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static float GetAxis(string axis) { float v; return Host.axes.TryGetValue(axis, out v) ? v : 0f; }
-		public static bool GetKey(KeyCode key) { return Host.keys.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return Host.keys.Contains(key) && !Host.lastKeys.Contains(key); }
 		public static Vector3 mousePosition { get { return Host.mousePosition; } }
 		public static int touchCount { get { return Host.touches.Count; } }
 		public static Touch[] touches { get { return Host.touches.ToArray(); } }
