@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public class MapIconDownloader : MonoBehaviour
 {
-	private LoadingBundle m_camoLoadingBindle = null;
+	private LoadingBundle m_iconLoadingBindle = null;
 	public event System.Action DownloadComplete;
 	private static MapIconDownloader m_Instance = null;
 	private bool is_loading = false;
@@ -31,7 +31,7 @@ public class MapIconDownloader : MonoBehaviour
 	{
 		get
 		{
-			return m_camoLoadingBindle != null?m_camoLoadingBindle.Progress:0f;
+			return m_iconLoadingBindle != null?m_iconLoadingBindle.Progress:0f;
 		}
 	}
 	
@@ -42,10 +42,10 @@ public class MapIconDownloader : MonoBehaviour
 	
 	public void StopDownload()
 	{
-		if(m_camoLoadingBindle != null)
+		if(m_iconLoadingBindle != null)
 		{
-			m_camoLoadingBindle.StopDownload();
-			m_camoLoadingBindle.OnDownloadError();
+			m_iconLoadingBindle.StopDownload();
+			m_iconLoadingBindle.OnDownloadError();
 		}
 	}
 	
@@ -55,37 +55,37 @@ public class MapIconDownloader : MonoBehaviour
 	public void Download(string map)
 	{
 		// Calls during a running download are ignored, map included.
-		if(m_camoLoadingBindle == null)
+		if(m_iconLoadingBindle == null)
 		{
-			m_camoLoadingBindle = gameObject.AddComponent<LoadingBundle>();
-			m_camoLoadingBindle.zendActionName = "/index/getmapicon";
-			m_camoLoadingBindle.dontUseMessages = true;
-			m_camoLoadingBindle.autoInstantiate = false;
-			m_camoLoadingBindle.contenttype = LoadingBundle.ContentTypes.Tex2D;
+			m_iconLoadingBindle = gameObject.AddComponent<LoadingBundle>();
+			m_iconLoadingBindle.zendActionName = "/index/getmapicon";
+			m_iconLoadingBindle.dontUseMessages = true;
+			m_iconLoadingBindle.autoInstantiate = false;
+			m_iconLoadingBindle.contenttype = LoadingBundle.ContentTypes.Tex2D;
 			is_loading = true;
 			// Map "abcsnow" requests map_icon_snow while the dictionary key stays "abcsnow".
-			m_camoLoadingBindle.formData = "dir=environment&name=map_icon_"+map.Substring(3);
-			m_camoLoadingBindle.version = ManifestDownloader.Instance.GetHash("environment/map_icon_"+map.Substring(3));
-			m_camoLoadingBindle.Download();
-			m_camoLoadingBindle.OnDownloadedTex2D += delegate(System.Collections.Generic.List<Texture2D> objs) {
+			m_iconLoadingBindle.formData = "dir=environment&name=map_icon_"+map.Substring(3);
+			m_iconLoadingBindle.version = ManifestDownloader.Instance.GetHash("environment/map_icon_"+map.Substring(3));
+			m_iconLoadingBindle.Download();
+			m_iconLoadingBindle.OnDownloadedTex2D += delegate(System.Collections.Generic.List<Texture2D> objs) {
 				ServerData.map_icons[map] = objs[0];
 
 				if(DownloadComplete != null)
 					DownloadComplete();
 				DownloadComplete=null;
-				Destroy(m_camoLoadingBindle);
-				m_camoLoadingBindle = null;
+				Destroy(m_iconLoadingBindle);
+				m_iconLoadingBindle = null;
 				is_loading = false;
 			};
 			// Removing the entry lets callers treat a missing key as no icon.
-			m_camoLoadingBindle.OnDownloadError+=delegate () {
+			m_iconLoadingBindle.OnDownloadError+=delegate () {
 				if(ServerData.map_icons.ContainsKey(map))
 					ServerData.map_icons.Remove(map);
 				if(DownloadComplete != null)
 					DownloadComplete();
 				DownloadComplete=null;
-				DestroyImmediate(m_camoLoadingBindle);
-				m_camoLoadingBindle = null;
+				DestroyImmediate(m_iconLoadingBindle);
+				m_iconLoadingBindle = null;
 				is_loading = false;
 			};
 		}

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public class TerritoryIconDownloader : MonoBehaviour
 {
-	private LoadingBundle m_camoLoadingBindle = null;
+	private LoadingBundle m_iconLoadingBindle = null;
 	public event System.Action DownloadComplete;
 	private static TerritoryIconDownloader m_Instance = null;
 	private bool is_loading = false;
@@ -31,7 +31,7 @@ public class TerritoryIconDownloader : MonoBehaviour
 	{
 		get
 		{
-			return m_camoLoadingBindle != null?m_camoLoadingBindle.Progress:0f;
+			return m_iconLoadingBindle != null?m_iconLoadingBindle.Progress:0f;
 		}
 	}
 	
@@ -46,47 +46,47 @@ public class TerritoryIconDownloader : MonoBehaviour
 	/// </summary>
 	public void StopDownload()
 	{
-		if(m_camoLoadingBindle != null)
+		if(m_iconLoadingBindle != null)
 		{
-			m_camoLoadingBindle.StopDownload();
-			m_camoLoadingBindle.OnDownloadError();
+			m_iconLoadingBindle.StopDownload();
+			m_iconLoadingBindle.OnDownloadError();
 		}
 	}
 	
 	public void Download(WarTerritory t)
 	{
 		// Calls during a running download are ignored, territory included.
-		if(m_camoLoadingBindle == null)
+		if(m_iconLoadingBindle == null)
 		{
-			m_camoLoadingBindle = gameObject.AddComponent<LoadingBundle>();
-			m_camoLoadingBindle.zendActionName = "/index/getterritoryicon";
-			m_camoLoadingBindle.dontUseMessages = true;
-			m_camoLoadingBindle.autoInstantiate = false;
-			m_camoLoadingBindle.contenttype = LoadingBundle.ContentTypes.Tex2D;
+			m_iconLoadingBindle = gameObject.AddComponent<LoadingBundle>();
+			m_iconLoadingBindle.zendActionName = "/index/getterritoryicon";
+			m_iconLoadingBindle.dontUseMessages = true;
+			m_iconLoadingBindle.autoInstantiate = false;
+			m_iconLoadingBindle.contenttype = LoadingBundle.ContentTypes.Tex2D;
 			is_loading = true;
 			// Id is zero-padded to two digits: 7 gives territory_icon_07, 123 stays
 			// territory_icon_123.
-			m_camoLoadingBindle.formData = "dir=territory&name=territory_icon_"+string.Format("{0:D2}",t.id);
-			m_camoLoadingBindle.version = ManifestDownloader.Instance.GetHash("territory/territory_icon_"+string.Format("{0:D2}",t.id));
-			m_camoLoadingBindle.Download();
-			m_camoLoadingBindle.OnDownloadedTex2D += delegate(System.Collections.Generic.List<Texture2D> objs) {
+			m_iconLoadingBindle.formData = "dir=territory&name=territory_icon_"+string.Format("{0:D2}",t.id);
+			m_iconLoadingBindle.version = ManifestDownloader.Instance.GetHash("territory/territory_icon_"+string.Format("{0:D2}",t.id));
+			m_iconLoadingBindle.Download();
+			m_iconLoadingBindle.OnDownloadedTex2D += delegate(System.Collections.Generic.List<Texture2D> objs) {
 				t.territory_icon = objs[0];			
 				
 				if(DownloadComplete != null)
 					DownloadComplete();
 				// Listeners fire once, on success and failure alike.
 				DownloadComplete=null;
-				Destroy(m_camoLoadingBindle);
-				m_camoLoadingBindle = null;
+				Destroy(m_iconLoadingBindle);
+				m_iconLoadingBindle = null;
 				is_loading = false;
 			};
-			m_camoLoadingBindle.OnDownloadError+=delegate () {
+			m_iconLoadingBindle.OnDownloadError+=delegate () {
 				t.territory_icon = null;
 				if(DownloadComplete != null)
 					DownloadComplete();
 				DownloadComplete=null;
-				DestroyImmediate(m_camoLoadingBindle);
-				m_camoLoadingBindle = null;
+				DestroyImmediate(m_iconLoadingBindle);
+				m_iconLoadingBindle = null;
 				is_loading = false;
 			};
 		}
