@@ -49,8 +49,7 @@ public class Matchmaking : MonoBehaviour
 				h.bundleOptions.model = null;
 		}
 		
-		var weapon = Weapons.GetActiveWeapon();
-		this.weapon = weapon;
+		weapon = Weapons.GetActiveWeapon();
 		
 		// Camo textures for other weapon types are destroyed and the list emptied; for the active
 		// weapon type only the non-matching camos are dropped, so the selected camo is kept.
@@ -165,9 +164,9 @@ public class Matchmaking : MonoBehaviour
 			// A helmet aero tuning marked NEW_GAME or JOKER makes the player create a room instead
 			// of searching; all other cases search first, and OnGameFinded falls back to creating
 			// a room when the search fails.
-			if((int)helmet.aero_type != 0)
+			if(helmet.aero_type != 0)
 			{
-				var tuning = Tunings.GetTuning(Tunings.TuningGroups.HelmetAero, (int) helmet.type, (int)helmet.aero_type);
+				var tuning = Tunings.GetTuning(Tunings.TuningGroups.HelmetAero, helmet.type, helmet.aero_type);
 				if(tuning != null)
 				{
 					if(tuning.special == "NEW_GAME" || tuning.special == "JOKER")
