@@ -227,10 +227,8 @@ public class LoadingBundle : MonoBehaviour
                         {
                             this.progressBar.Value = this.download.progress;
                         }
-                        // Keep the bundle and url before ClearDownload disposes the request they
-                        // come from.
+                        // Keep the bundle before ClearDownload disposes the request it comes from.
                         AssetBundle assetBundle = this.download.assetBundle;
-                        string url = this.download.url;
                         this.ClearDownload();
                         Debug.Log("Found assets: " + string.Join(", ", assetBundle.GetAllAssetNames()));
                         // Every asset in the bundle must be of the type named by contenttype, or
@@ -244,16 +242,16 @@ public class LoadingBundle : MonoBehaviour
                                 this.gameobjects = new List<GameObject>();
                                 for (int i = 0; i < objs.Length; i++)
                                 {
-                                    GameObject gameObject = (GameObject)objs[i];
+                                    GameObject go = (GameObject)objs[i];
                                     if (this.autoInstantiate)
                                     {
-                                        gameObject = (GameObject)UnityEngine.Object.Instantiate(gameObject);
+                                        go = (GameObject)UnityEngine.Object.Instantiate(go);
                                         // Instantiate adds "(Clone)" to the name. Stripping it
                                         // keeps the bundle's asset name.
-                                        gameObject.name = gameObject.name.Replace("(Clone)", string.Empty);
+                                        go.name = go.name.Replace("(Clone)", string.Empty);
                                     }
-                                    this.gameobjects.Add(gameObject);
-                                    Debug.Log("GameObject: " + gameObject.name);
+                                    this.gameobjects.Add(go);
+                                    Debug.Log("GameObject: " + go.name);
                                 }
                                 break;
                             case LoadingBundle.ContentTypes.AC:
